@@ -1,0 +1,118 @@
+#region Using declarations
+using System;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using System.Xml.Serialization;
+using NinjaTrader.Cbi;
+using NinjaTrader.Data;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.NinjaScript.DrawingTools;
+#endregion
+
+//This namespace holds Indicators in this folder and is required. Do not change it. 
+namespace NinjaTrader.NinjaScript.Indicators
+{
+	/// <summary>
+	/// Rolling minimum of the last Period inputs, kept incrementally. The window is rescanned only
+	/// when the bar holding the minimum drops out.
+	/// </summary>
+	public class MIN : Indicator
+	{
+		private int lastBar;
+		private double lastMin;
+		
+		private int thisBar;
+		private double runningMin;
+		private int runningBar;
+		
+		protected override void OnStateChange()
+		{
+			if (State == State.SetDefaults)
+			{
+				Description		= NinjaTrader.Custom.Resource.NinjaScriptIndicatorDescriptionMIN;
+				Name			= NinjaTrader.Custom.Resource.NinjaScriptIndicatorNameMIN;
+				IsOverlay		= true;
+				IsSuspendedWhileInactive		= true;
+				Period			= 14;
+				AddPlot(Brushes.DarkCyan, NinjaTrader.Custom.Resource.NinjaScriptIndicatorNameMIN);
+			}
+			else if (State == State.Configure)
+			{
+				lastBar = 0;
+				lastMin = 0;
+				
+				runningMin = 0;
+				runningBar = 0;
+				thisBar = 0;
+			}
+		}
+
+		protected override void OnBarUpdate()
+		{
+			if (CurrentBar == 0)
+			{
+				runningMin = Input[0];
+				lastMin = Input[0];
+				runningBar = 0;
+				lastBar = 0;
+				thisBar = 0;
+				Value[0] = Input[0];
+				return;
+			}
+			
+			// Rescan when the minimum's bar has left the window or the bars were reloaded. Only
+			// past bars are scanned; the current input is compared afterwards. For example, with
+			// Period 3 and inputs 5,2,4,6,7, at bar 4 the 2 expires and the rescan of bars 2 and 3
+			// gives 4.
+			if (CurrentBar - runningBar >= Period || CurrentBar < thisBar)
+			{
+				runningMin = double.MaxValue;
+				for (int barsAgo = Math.Min(CurrentBar, Period - 1); barsAgo > 0; barsAgo--)
+				{
+					// <= moves to the newest equal value, so it stays in the window longer.
+					if (Input[barsAgo] <= runningMin)
+					{
+						runningMin = Input[barsAgo];
+						runningBar = CurrentBar - barsAgo;
+					}
+				}
+			}
+
+			// Snapshot once per bar, so later ticks compare against the prior bars' minimum, not
+			// one including an earlier tick.
+			if (thisBar != CurrentBar)
+			{
+				lastMin = runningMin;
+				lastBar = runningBar;
+				thisBar = CurrentBar;
+			}
+
+			if (Input[0] <= lastMin)
+			{
+				runningMin = Input[0];
+				runningBar = CurrentBar;
+			}
+			else
+			{
+				runningMin = lastMin;
+				runningBar = lastBar;
+			}
+			
+			Value[0] = runningMin;
+
+		}
+
+		#region Properties
+
+		[NinjaScriptProperty]
+		[Range(1, int.MaxValue)]
+		[Display(ResourceType = typeof(NinjaTrader.Custom.Resource), Name = "Period", GroupName = "NinjaScriptParameters", Order = 0)]
+		public int Period
+		{ get; set; }
+		#endregion
+
+	}
+}
