@@ -90,9 +90,10 @@ namespace NinjaTrader.NinjaScript.BarsTypes
 					openOffset = 0;
 				barOpen      = close;
 				// barDirection is still 0 before any break, so both bounds equal the open and the
-				// first tick that moves closes this bar.
-				barMax       = barOpen + (trendOffset * barDirection);
-				barMin       = barOpen - (trendOffset * barDirection);
+				// first tick that moves closes this bar. After a break, a new trading day's bar needs
+				// the trend ticks either way, whichever way the last break went.
+				barMax       = barOpen + (trendOffset * Math.Abs(barDirection));
+				barMin       = barOpen - (trendOffset * Math.Abs(barDirection));
 
 				AddBar(bars, barOpen, barOpen, barOpen, barOpen, time, volume);
 			}

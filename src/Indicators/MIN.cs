@@ -116,3 +116,16 @@ namespace NinjaTrader.NinjaScript.Indicators
 
 	}
 }
+
+#region Factory methods
+namespace NinjaTrader.NinjaScript.Indicators
+{
+	public partial class Indicator
+	{
+		public MIN MIN(ISeries<double> input, int period)
+		{
+			return MakeIndicator<MIN>(input, indicator => indicator.Period == period, indicator => indicator.Period = period);
+		}
+	}
+}
+#endregion

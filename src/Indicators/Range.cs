@@ -42,3 +42,16 @@ namespace NinjaTrader.NinjaScript.Indicators
 
 	}
 }
+
+#region Factory methods
+namespace NinjaTrader.NinjaScript.Indicators
+{
+	public partial class Indicator
+	{
+		public Range Range()
+		{
+			return MakeIndicator<Range>(Input, indicator => true, indicator => { });
+		}
+	}
+}
+#endregion

@@ -343,3 +343,23 @@ namespace NinjaTrader.NinjaScript.Indicators
 }
 
 public enum mimelinRelativeRange_CompareType { BarRange, BarVolume, Input }
+
+#region Factory methods
+namespace NinjaTrader.NinjaScript.Strategies
+{
+	public partial class Strategy
+	{
+		public Indicators.mimelinRelativeRange mimelinRelativeRange(int pIP3_Lookback, bool pBarLabel_On)
+		{
+			return mimelinRelativeRange(Input, pIP3_Lookback, pBarLabel_On);
+		}
+
+		public Indicators.mimelinRelativeRange mimelinRelativeRange(ISeries<double> input, int pIP3_Lookback, bool pBarLabel_On)
+		{
+			return MakeIndicator<Indicators.mimelinRelativeRange>(input,
+				indicator => indicator.pIP3_Lookback == pIP3_Lookback && indicator.pBarLabel_On == pBarLabel_On,
+				indicator => { indicator.pIP3_Lookback = pIP3_Lookback; indicator.pBarLabel_On = pBarLabel_On; });
+		}
+	}
+}
+#endregion

@@ -1906,24 +1906,24 @@ namespace NinjaTrader.NinjaScript.Strategies
                 ord.Remove("Entry " + o + " Short");
             }
 
-            if (ord.ContainsKey("Stop Loss " + o + " Long"))
+            if (ord.ContainsKey("Stop Loss Long " + o))
             {
-                ord.Remove("Stop Loss " + o + " Long");
+                ord.Remove("Stop Loss Long " + o);
             }
 
-            if (ord.ContainsKey("Stop Loss " + o + " Short"))
+            if (ord.ContainsKey("Stop Loss Short " + o))
             {
-                ord.Remove("Stop Loss " + o + " Short");
+                ord.Remove("Stop Loss Short " + o);
             }
 
-            if (ord.ContainsKey("Target " + o + " Long"))
+            if (ord.ContainsKey("Take Profit Long " + o))
             {
-                ord.Remove("Target " + o + " Long");
+                ord.Remove("Take Profit Long " + o);
             }
 
-            if (ord.ContainsKey("Target " + o + " Short"))
+            if (ord.ContainsKey("Take Profit Short " + o))
             {
-                ord.Remove("Target " + o + " Short");
+                ord.Remove("Take Profit Short " + o);
             }
         }
         protected override void OnPositionUpdate(Position p, double averagePrice, int quantity, MarketPosition marketPosition)
@@ -2590,11 +2590,11 @@ namespace NinjaTrader.NinjaScript.Strategies
                 Print("Set Tgt and Stp  " + ex);
             }
 
-            foreach (KeyValuePair<string, List<Order>> entry in ord)
+            foreach (KeyValuePair<string, List<Order>> item in ord)
             {
-                for (int i = 0; i < entry.Value.Count; i++)
+                for (int i = 0; i < item.Value.Count; i++)
                 {
-                    log("\t\tOrderList: {0}, Quantity: {1}, StpPrice: {2}", entry.Key, entry.Value[i].Quantity, entry.Value[i].StopPrice);
+                    log("\t\tOrderList: {0}, Quantity: {1}, StpPrice: {2}", item.Key, item.Value[i].Quantity, item.Value[i].StopPrice);
                 }
             }
             return ret;
