@@ -72,7 +72,7 @@ namespace NinjaTrader.NinjaScript.Indicators
 				runningMax = double.MinValue;
 				for (int barsAgo = Math.Min(CurrentBar, Period - 1); barsAgo > 0; barsAgo--)
 				{
-					// <= moves to the newest equal value, so it stays in the window longer.
+					// >= moves to the newest equal value, so it stays in the window longer.
 					if (Input[barsAgo] >= runningMax)
 					{
 						runningMax = Input[barsAgo];
