@@ -81,9 +81,9 @@ namespace NinjaTrader.NinjaScript.Indicators
 
 		protected override void OnBarUpdate()
 		{
-			// Twenty bars of history covers the default lookback of 20, which reads back to 19
-			// bars ago.
-			if (this.CurrentBar < 20) 
+			// At least twenty bars of history, and enough for a longer lookback, which reads back
+			// to pIP3_Lookback - 1 bars ago.
+			if (this.CurrentBar < Math.Max(20, pIP3_Lookback)) 
 				return;
 			
 			var isNR7 = false;
@@ -99,7 +99,7 @@ namespace NinjaTrader.NinjaScript.Indicators
 											
 			
 			// A flag can only be set if the loop reaches its index. NR4 needs a lookback of at
-			// least 5, NR7 at least 8 and ENG at least 2.
+			// least 4, NR7 at least 7 and ENG at least 2.
 			for (int x = 0; x < this.pIP3_Lookback; x++)
 			{	
 				// Index 0 always sets minRange to 0. Because of <=, a tie with any later index
@@ -108,11 +108,11 @@ namespace NinjaTrader.NinjaScript.Indicators
 				if (Range()[x] <= Range()[0])
 					minRange = x;
 				
-				// True only when bars 1 through 4 were all wider than this bar.
-				if (x == 4 && minRange == 0)
+				// True only when bars 1 through 3 were all wider than this bar.
+				if (x == 3 && minRange == 0)
 					isNR4 = true;
 				
-				if (x == 7 && minRange == 0)
+				if (x == 6 && minRange == 0)
 					isNR7 = true;
 				
 				// Inside bar: its high is below and its low is above the previous bar's.

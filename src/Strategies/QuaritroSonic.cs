@@ -528,7 +528,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                 }
                 else
                 {
-                    newStop = Math.Max(GetCurrentBid() - ticks * TickSize, stop);
+                    newStop = Math.Min(GetCurrentBid() - ticks * TickSize, stop);
                 }
             }
             else if (Position.MarketPosition == MarketPosition.Short)
@@ -539,7 +539,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                 }
                 else
                 {
-                    newStop = Math.Min(GetCurrentAsk() + ticks * TickSize, stop);
+                    newStop = Math.Max(GetCurrentAsk() + ticks * TickSize, stop);
                 }
             }
             else // If we're flat, don't change the stop for any reason.
@@ -756,7 +756,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                             double realTimeHigh2 = (double)BarsArray[DataIndex].GetHigh(Bars.Count - 1);
                             log(string.Format("Time[0]: {0}, Bars.GetTime(Bars.Count-1): {1}, realTimeHigh: {2}, High[0]: {3}, Bars.GetHigh(Bars.Count-1): {4}", Time[0], BarsArray[DataIndex].GetTime(Bars.Count - 1), realTimeHigh, Highs[DataIndex][0], BarsArray[DataIndex].GetHigh(Bars.Count - 1)));
 
-                            if (realTimeHigh > realTimeHigh2 + TickSize + VolatilityTicks)
+                            if (realTimeHigh > realTimeHigh2 + TickSize + VolatilityTicks * TickSize)
                             {
                                 enterLong(realTimeHigh + TickSize, 0, false);
                                 log("Entering limit order as we're below prev high + 1 tick + volatility ticks");
@@ -783,7 +783,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                             double realTimeLow2 = (double)BarsArray[DataIndex].GetLow(Bars.Count - 1);
 
                             log(string.Format("Time[0]: {0}, Bars.GetTime(Bars.Count-1): {1}, realTimeLow: {2}, Low[0]: {3}, Bars.GetLow(Bars.Count-1): {4}", Time[0], BarsArray[DataIndex].GetTime(Bars.Count - 1), realTimeLow, Lows[DataIndex][0], BarsArray[DataIndex].GetLow(Bars.Count - 1)));
-                            if (realTimeLow < realTimeLow2 - TickSize - VolatilityTicks)
+                            if (realTimeLow < realTimeLow2 - TickSize - VolatilityTicks * TickSize)
                             {
                                 enterShort(realTimeLow - TickSize, 0, false);
                             }
@@ -1743,8 +1743,11 @@ namespace NinjaTrader.NinjaScript.Strategies
                                 if (order.Name.Contains("Entry"))
                                     break;
 
+                                // Only this order leaves its list, as partial fills file several orders under one name;
+                                // its group's lists are dropped once no order of this name is left.
                                 if (ord.ContainsKey(order.Name))
-                                    ord.Remove(order.Name);
+                                    ord[order.Name].Remove(order);
+                                bool lastOfName = !ord.ContainsKey(order.Name) || ord[order.Name].Count == 0;
 
                                 if (order.Name.Contains("1"))
                                 {
@@ -1876,9 +1879,10 @@ namespace NinjaTrader.NinjaScript.Strategies
                                             }
                                         }
                                     }
-                                    cancelAll("1");
+                                    if (lastOfName)
+                                        cancelAll("1");
                                 }
-                                else if (order.Name.Contains("2"))
+                                else if (order.Name.Contains("2") && lastOfName)
                                 {
                                     cancelAll("2");
                                 }
@@ -1936,7 +1940,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                 }
             }
         }
-        private double getAutoStop(double price, MarketPosition marketPosition)
+        private double getAutoStop(double price, MarketPosition marketPosition, double stopTicks)
         {
 
             double m = price;
@@ -1944,11 +1948,11 @@ namespace NinjaTrader.NinjaScript.Strategies
             double stopPrice = 0;
             if (marketPosition == MarketPosition.Long)
             {
-                stopPrice = price - (sS * TickSize);
+                stopPrice = price - (stopTicks * TickSize);
             }
             else if (marketPosition == MarketPosition.Short)
             {
-                stopPrice = price + (sS * TickSize);
+                stopPrice = price + (stopTicks * TickSize);
             }
 
             // look back MaxBiackLans bars.
@@ -1967,7 +1971,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                         {
                             m = Math.Min(m, Lows[DataIndex][i]);
                         }
-                        stopPrice = price - (sS * TickSize);
+                        stopPrice = price - (stopTicks * TickSize);
                         log("\t\tPrice: {0}, time: {1} finding: {2}, Low[]: {3}, Calculated Stop: {4}", price, Time[i], m, Lows[DataIndex][i], stopPrice);
                     }
                     else if (marketPosition == MarketPosition.Short)
@@ -1980,7 +1984,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                         {
                             m = Math.Max(m, Highs[DataIndex][i]);
                         }
-                        stopPrice = price + (sS * TickSize);
+                        stopPrice = price + (stopTicks * TickSize);
                         log("\t\tPrice: {0}, time: {1} finding: {2}, High[]: {3}, Calculated Stop: {4}", price, Time[i], m, Highs[DataIndex][i], stopPrice);
                     }
                 }
@@ -2016,7 +2020,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                                         {
                                             log("1: Stop is {0}", stp1);
                                             double ep = price;
-                                            stp1 = getAutoStop(ep, marketPosition);
+                                            stp1 = getAutoStop(ep, marketPosition, sS);
                                             log("1: Got new stop from autoStop shop: {0} from price: {1}, long_avg_fill: {2}, short_avg_fill: {3}", stp1, price, long_avg_fill, short_avg_fill);
                                         }
 
@@ -2034,7 +2038,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                                         if (AutoSetStop)
                                         {
                                             double ep = price;
-                                            stp2 = getAutoStop(ep, marketPosition);
+                                            stp2 = getAutoStop(ep, marketPosition, tS);
                                             log("1: Got new stop from autoStop shop: {0} from price: {1}, long_avg_fill: {2}, short_avg_fill: {3}", stp2, price, long_avg_fill, short_avg_fill);
                                         }
 

@@ -112,8 +112,8 @@ namespace NinjaTrader.NinjaScript.Indicators.ETP
 		/// <summary>
 		/// Expects an outer Grid whose first child is a Grid holding the TextBox, up button and
 		/// down button at indexes 0, 1 and 2. The inner grid is detached so it can be placed
-		/// elsewhere, since a WPF element has one parent. Any exception leaves the fields as they
-		/// were.
+		/// elsewhere, since a WPF element has one parent. An exception goes on to the caller, as the
+		/// constructors cannot do without the layout.
 		/// </summary>
 		private void InitializeComponent()
 		{
@@ -153,7 +153,7 @@ namespace NinjaTrader.NinjaScript.Indicators.ETP
 			} // end try
 			catch (Exception) 
 			{
-
+				throw;
 			}
 
 		} // end function InitializeComponent
