@@ -80,13 +80,13 @@ namespace NinjaTrader.NinjaScript.Strategies
         List<Order> entryOrd;
 
         // Relative range indicator
-        NinjaTrader.NinjaScript.Indicators.mimelinRelativeRange jpz;
+        NinjaTrader.NinjaScript.Indicators.mimelinRelativeRange relativeRange;
 
         // Ammo
         int ammo;
 
-        // First initialisation
-        bool iAa;
+        // The toolbar has been added
+        bool toolbarAdded;
 
         // Order one canceller
         int oco;
@@ -413,7 +413,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 
                 if (TickTrend == 0 && TickReversal == 0 && OpenOffset == 0)
                 {
-                    jpz = mimelinRelativeRange(lookBack, false);
+                    relativeRange = mimelinRelativeRange(lookBack, false);
                 }
 
                 if (UseMultimatic)
@@ -430,7 +430,7 @@ namespace NinjaTrader.NinjaScript.Strategies
             {
                 try
                 {
-                    if (!iAa)
+                    if (!toolbarAdded)
                         addToToolbar();
                 }
                 catch (Exception ex)
@@ -440,7 +440,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 
                 if (UseMultimatic && TickTrend > 0 && TickReversal > 0 && OpenOffset > 0)
                 {
-                    jpz = mimelinRelativeRange(Inputs[1], lookBack, false);
+                    relativeRange = mimelinRelativeRange(Inputs[1], lookBack, false);
                 }
             }
             else if (State == State.Realtime)
@@ -693,7 +693,7 @@ namespace NinjaTrader.NinjaScript.Strategies
             }
 
             if (UseMultimatic)
-                jpz.Update();
+                relativeRange.Update();
 
             if (Bars.IsFirstBarOfSession)
             {
@@ -972,7 +972,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 
                 chW.MainTabControl.SelectionChanged += tabChanged;
 
-                iAa = true;
+                toolbarAdded = true;
             }));
         }
         private void addButton(string name, string text, double fontSize, Brush background, Brush textColor, string fontFamily, RoutedEventHandler reh)
@@ -1391,10 +1391,10 @@ namespace NinjaTrader.NinjaScript.Strategies
         {
             if (e.AddedItems.Count > 0)
             {
-                TabItem tabClosing = e.AddedItems[0] as TabItem;
-                if (tabClosing != null)
+                TabItem selectedTab = e.AddedItems[0] as TabItem;
+                if (selectedTab != null)
                 {
-                    ChartTab tab = tabClosing.Content as ChartTab;
+                    ChartTab tab = selectedTab.Content as ChartTab;
                     if (tab != null)
                     {
                         if (tabSelected())
@@ -2671,7 +2671,7 @@ namespace NinjaTrader.NinjaScript.Strategies
             }
         }
         /// <summary>
-        /// Checks the drawn line (buy or sell, passed to the function) together with the jpz multimatic calculation.
+        /// Checks the drawn line (buy or sell, passed to the function) together with the flags of the relative range indicator.
         /// </summary>
         /// <param name="price"></param>
         /// <param name="buy"></param>
@@ -2682,7 +2682,7 @@ namespace NinjaTrader.NinjaScript.Strategies
             {
                 if (!buy ? Highs[DataIndex][0] > price : Lows[DataIndex][0] < price)
                 {
-                    if (jpz.StatusNR7[0] > 0 || jpz.StatusNR4[0] > 0 || jpz.StatusENG[0] > 0 || jpz.StatusIP3[0] > 0 || jpz.StatusSum[0] > 0)
+                    if (relativeRange.StatusNR7[0] > 0 || relativeRange.StatusNR4[0] > 0 || relativeRange.StatusENG[0] > 0 || relativeRange.StatusIP3[0] > 0 || relativeRange.StatusSum[0] > 0)
                     {
                         if (ldb == CurrentBar - 1)
                             RemoveDrawObject((ldb).ToString() + (buy ? "Long" : "Short"));
