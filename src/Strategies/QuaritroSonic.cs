@@ -603,13 +603,13 @@ namespace NinjaTrader.NinjaScript.Strategies
                     ammo = defaultAmmo;
 
                     if (but.ContainsKey("bOnOffL"))
-                        ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                        ChartControl.Dispatcher.InvokeAsync((() =>
                         {
                             but["bOnOffL"].Background = ofBc;
                         }));
 
                     if (ud.ContainsKey("nudAmmo"))
-                        ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                        ChartControl.Dispatcher.InvokeAsync((() =>
                         {
                             changeUD("nudAmmo", ammo);
                         }));
@@ -622,7 +622,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                         bOnL = false;
 
                         if (but.ContainsKey("bOnOffL"))
-                            ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                            ChartControl.Dispatcher.InvokeAsync((() =>
                             {
                                 but["bOnOffL"].Background = ofBc;
                             }));
@@ -631,7 +631,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                     }
 
                     if (ud.ContainsKey("nudAmmo"))
-                        ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                        ChartControl.Dispatcher.InvokeAsync((() =>
                         {
                             changeUD("nudAmmo", ammo);
                         }));
@@ -647,13 +647,13 @@ namespace NinjaTrader.NinjaScript.Strategies
                     ammo = defaultAmmo;
 
                     if (but.ContainsKey("bOnOffS"))
-                        ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                        ChartControl.Dispatcher.InvokeAsync((() =>
                         {
                             but["bOnOffS"].Background = ofBc;
                         }));
 
                     if (ud.ContainsKey("nudAmmo"))
-                        ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                        ChartControl.Dispatcher.InvokeAsync((() =>
                         {
                             changeUD("nudAmmo", ammo);
                         }));
@@ -666,7 +666,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                         bOnS = false;
 
                         if (but.ContainsKey("bOnOffS"))
-                            ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                            ChartControl.Dispatcher.InvokeAsync((() =>
                             {
                                 but["bOnOffS"].Background = ofBc;
                             }));
@@ -675,7 +675,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                     }
 
                     if (ud.ContainsKey("nudAmmo"))
-                        ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                        ChartControl.Dispatcher.InvokeAsync((() =>
                         {
                             changeUD("nudAmmo", ammo);
                         }));
@@ -707,7 +707,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 
                 curB = CurrentBar;
 
-                ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                ChartControl.Dispatcher.InvokeAsync((() =>
                 {
                     DoubleCheckButtons();
                 }));
@@ -753,7 +753,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 
                             double realTimeHigh = Highs[DataIndex][0];
 
-                            double realTimeHigh2 = (double)BarsArray[DataIndex].GetHigh(Bars.Count - 1);
+                            double realTimeHigh2 = BarsArray[DataIndex].GetHigh(Bars.Count - 1);
                             log(string.Format("Time[0]: {0}, Bars.GetTime(Bars.Count-1): {1}, realTimeHigh: {2}, High[0]: {3}, Bars.GetHigh(Bars.Count-1): {4}", Time[0], BarsArray[DataIndex].GetTime(Bars.Count - 1), realTimeHigh, Highs[DataIndex][0], BarsArray[DataIndex].GetHigh(Bars.Count - 1)));
 
                             if (realTimeHigh > realTimeHigh2 + TickSize + VolatilityTicks * TickSize)
@@ -780,7 +780,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                                 ExitAll(1);
 
                             double realTimeLow = Lows[DataIndex][0];
-                            double realTimeLow2 = (double)BarsArray[DataIndex].GetLow(Bars.Count - 1);
+                            double realTimeLow2 = BarsArray[DataIndex].GetLow(Bars.Count - 1);
 
                             log(string.Format("Time[0]: {0}, Bars.GetTime(Bars.Count-1): {1}, realTimeLow: {2}, Low[0]: {3}, Bars.GetLow(Bars.Count-1): {4}", Time[0], BarsArray[DataIndex].GetTime(Bars.Count - 1), realTimeLow, Lows[DataIndex][0], BarsArray[DataIndex].GetLow(Bars.Count - 1)));
                             if (realTimeLow < realTimeLow2 - TickSize - VolatilityTicks * TickSize)
@@ -941,25 +941,25 @@ namespace NinjaTrader.NinjaScript.Strategies
                     addButton("bDebug", "Debug Vars", 11, Brushes.Purple, Brushes.White, "Arial", OnOffB);
 
                 addLabel("lAmmo", "Ammo: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudAmmo", (double)ammo, 20, 45, 0, 1, nudVC);
+                addUD("nudAmmo", ammo, 20, 45, 0, 1, nudVC);
 
                 addLabel("lC1", "Pos A: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudC1", (double)sQ, 20, 45, 0, 1, nudVC);
+                addUD("nudC1", sQ, 20, 45, 0, 1, nudVC);
 
                 addLabel("lS1", "Stop A: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudS1", (double)sS, 20, 45, 0, 1, nudVC);
+                addUD("nudS1", sS, 20, 45, 0, 1, nudVC);
 
                 addLabel("lT1", "Taget A: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudT1", (double)sT, 20, 45, 0, 1, nudVC);
+                addUD("nudT1", sT, 20, 45, 0, 1, nudVC);
 
                 addLabel("lC2", "Pos B: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudC2", (double)tQ, 20, 45, 0, 1, nudVC);
+                addUD("nudC2", tQ, 20, 45, 0, 1, nudVC);
 
                 addLabel("lS2", "Stop B: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudS2", (double)tS, 20, 45, 0, 1, nudVC);
+                addUD("nudS2", tS, 20, 45, 0, 1, nudVC);
 
                 addLabel("lT2", "Target B: ", 10, Brushes.Transparent, labelC, "Arial");
-                addUD("nudT2", (double)tT, 20, 45, 0, 1, nudVC);
+                addUD("nudT2", tT, 20, 45, 0, 1, nudVC);
 
                 if (tabSelected())
                 {
@@ -1226,7 +1226,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                 if (chW != null)
                 {
                     chG = chW.MainTabControl.Parent as Grid;
-                    ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                    ChartControl.Dispatcher.InvokeAsync((() =>
                     {
                         try
                         {
@@ -1426,7 +1426,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                                 if (waitSell)
                                 {
                                     waitSell = false;
-                                    ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                                    ChartControl.Dispatcher.InvokeAsync((() =>
                                     {
                                         if (but.ContainsKey("bSellLine"))
                                             but["bSellLine"].Background = ofBc;
@@ -1443,7 +1443,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                                 if (waitBuy)
                                 {
                                     waitBuy = false;
-                                    ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                                    ChartControl.Dispatcher.InvokeAsync((() =>
                                     {
                                         if (but.ContainsKey("bBuyLine"))
                                             but["bBuyLine"].Background = ofBc;
@@ -1707,7 +1707,7 @@ namespace NinjaTrader.NinjaScript.Strategies
             waitSell = false;
 
             if (but.Count > 0)
-                ChartControl.Dispatcher.InvokeAsync((Action)(() =>
+                ChartControl.Dispatcher.InvokeAsync((() =>
                 {
                     foreach (KeyValuePair<string, Button> entry in but)
                     {
@@ -2141,7 +2141,7 @@ namespace NinjaTrader.NinjaScript.Strategies
             SharpDX.DirectWrite.TextLayout tl = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, msg, tf, 999999, tf.FontSize);
             tf.Dispose();
 
-            System.Windows.Size retS = new System.Windows.Size((double)tl.Metrics.Width, (double)tl.Metrics.Height);
+            System.Windows.Size retS = new System.Windows.Size(tl.Metrics.Width, tl.Metrics.Height);
             tl.Dispose();
 
             return retS;
