@@ -912,8 +912,6 @@ namespace NinjaTrader.NinjaScript.Strategies
                     return;
                 }
                 chG = chW.MainTabControl.Parent as Grid;
-                chW = Window.GetWindow(ChartControl.Parent) as NinjaTrader.Gui.Chart.Chart;
-                chG = chW.MainTabControl.Parent as Grid;
 
 
                 tpM = new Menu()
@@ -2019,8 +2017,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                                         if (AutoSetStop)
                                         {
                                             log("1: Stop is {0}", stp1);
-                                            double ep = price;
-                                            stp1 = getAutoStop(ep, marketPosition, sS);
+                                            stp1 = getAutoStop(price, marketPosition, sS);
                                             log("1: Got new stop from autoStop shop: {0} from price: {1}, long_avg_fill: {2}, short_avg_fill: {3}", stp1, price, long_avg_fill, short_avg_fill);
                                         }
 
@@ -2037,8 +2034,7 @@ namespace NinjaTrader.NinjaScript.Strategies
 
                                         if (AutoSetStop)
                                         {
-                                            double ep = price;
-                                            stp2 = getAutoStop(ep, marketPosition, tS);
+                                            stp2 = getAutoStop(price, marketPosition, tS);
                                             log("1: Got new stop from autoStop shop: {0} from price: {1}, long_avg_fill: {2}, short_avg_fill: {3}", stp2, price, long_avg_fill, short_avg_fill);
                                         }
 
@@ -2301,9 +2297,8 @@ namespace NinjaTrader.NinjaScript.Strategies
             {
                 if (dic.Count > 0)
                 {
-                    string nn = name;
 
-                    var newDic = dic.Where(x => x.Key.Contains(nn) && !x.Key.Contains("Entry")).ToDictionary(x => x.Key, x => x.Value);
+                    var newDic = dic.Where(x => x.Key.Contains(name) && !x.Key.Contains("Entry")).ToDictionary(x => x.Key, x => x.Value);
                     foreach (KeyValuePair<string, List<Order>> entry in newDic)
                     {
                         log("Tryig to cancelAll() {0}", entry.Key);
@@ -2685,7 +2680,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                     if (relativeRange.StatusNR7[0] > 0 || relativeRange.StatusNR4[0] > 0 || relativeRange.StatusENG[0] > 0 || relativeRange.StatusIP3[0] > 0 || relativeRange.StatusSum[0] > 0)
                     {
                         if (ldb == CurrentBar - 1)
-                            RemoveDrawObject((ldb).ToString() + (buy ? "Long" : "Short"));
+                            RemoveDrawObject(ldb.ToString() + (buy ? "Long" : "Short"));
 
                         if (ShowSignals)
                             NinjaTrader.NinjaScript.DrawingTools.Draw.Rectangle(this, CurrentBar + (buy ? "Long" : "Short"), false, 2, Highs[DataIndex][0] + (2 * TickSize), -2, Lows[DataIndex][0] - (2 * TickSize), buy ? buyS.Brush : sellS.Brush, buy ? buyS.Brush : sellS.Brush, 30, true);
