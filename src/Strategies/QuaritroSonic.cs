@@ -1942,7 +1942,7 @@ namespace NinjaTrader.NinjaScript.Strategies
         {
 
             double m = price;
-            // default stop is 
+            // The default stop is stopTicks away from the price.
             double stopPrice = 0;
             if (marketPosition == MarketPosition.Long)
             {
@@ -1953,7 +1953,7 @@ namespace NinjaTrader.NinjaScript.Strategies
                 stopPrice = price + (stopTicks * TickSize);
             }
 
-            // look back MaxBiackLans bars.
+            // Look back MaxBackLows bars.
             for (int i = 0; i < MaxBackLows; i++)
             {
                 DateTime t = Times[DataIndex][i];
