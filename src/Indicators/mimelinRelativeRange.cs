@@ -91,7 +91,7 @@ namespace NinjaTrader.NinjaScript.Indicators
 			var isENG = false;
 			var isIP3 = false;
 			
-			var minRange = 0;
+			var minRangeBar = 0;
 			var minVol = double.MaxValue;
 			var curVol = MAX(High, 3)[0] - MIN(Low, 3)[0];
 			var val = double.MaxValue;
@@ -102,17 +102,17 @@ namespace NinjaTrader.NinjaScript.Indicators
 			// least 4, NR7 at least 7 and ENG at least 2.
 			for (int x = 0; x < this.pIP3_Lookback; x++)
 			{	
-				// Index 0 always sets minRange to 0. Because of <=, a tie with any later index
+				// Index 0 always sets minRangeBar to 0. Because of <=, a tie with any later index
 				// moves it off 0, so the NR flags need a range strictly narrower than every bar
 				// checked.
 				if (Range()[x] <= Range()[0])
-					minRange = x;
+					minRangeBar = x;
 				
 				// True only when bars 1 through 3 were all wider than this bar.
-				if (x == 3 && minRange == 0)
+				if (x == 3 && minRangeBar == 0)
 					isNR4 = true;
 				
-				if (x == 6 && minRange == 0)
+				if (x == 6 && minRangeBar == 0)
 					isNR7 = true;
 				
 				// Inside bar: its high is below and its low is above the previous bar's.
