@@ -162,8 +162,6 @@ namespace NinjaTrader.NinjaScript.Strategies
         {
             thisName = "ZennoLor Quaritro Sonic";
 
-            lockObj = new Object();
-            lockObjOrderUpdate = new Object();
             VendorLicense("ZennoLor", "QuaritroSonic", "www.zennolor.example", "sonic@zennolor.example", () =>
             {
                 if (Instrument.MasterInstrument.InstrumentType == InstrumentType.Forex)
